@@ -25,7 +25,7 @@ public class DigSign : MonoBehaviour {
             // A tap counts only while the player drives the vehicle on terrain ground; taps at
             // other times do nothing and keep the finger tip visible.
             if(_borerCar._ControlState == BorerCar.ControlState.PlayerControl
-                    && _borerCar._DriveMode == BorerCar.DriveMode.Vehicle
+                    && _borerCar._DriveMode == BorerCar.DriveMode.Normal
                     && _borerCar.onTerrainGround) {
 
                 App.MgrTool.TweenShake(spineObj);
