@@ -57,6 +57,12 @@ public abstract class Scene : IDisposable
 		return rider;
 	}
 
+	/// <summary>Equal within a thousandth, as float sums of the tweens leave them.</summary>
+	protected static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
+	}
+
 	/// <summary>A touch as the host gives it: the object under it, then the finger message to the car.</summary>
 	protected static void Touch(GameObject car, string message, Vector2 screen, GameObject under = null)
 	{
