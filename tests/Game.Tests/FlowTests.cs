@@ -32,15 +32,14 @@ public class FlowTests : CarScene
 		Assert.Single(Loads);
 	}
 
-	TitleKind Kind(string language)
+	static TitleKind Kind(string language)
 	{
 		return new TitleKind { m_Dinosaur = Make(language + "Dinosaur"), m_Digger = Make(language + "Digger") };
 	}
 
-	[Fact]
-	public void Title_tweens_in_the_language_art_and_the_button_loads_select_after_1_2_seconds()
+	static Title TitleScreen(SystemLanguage language)
 	{
-		Application.systemLanguage = SystemLanguage.Chinese;
+		Application.systemLanguage = language;
 		Title title = null;
 		Host.Build(() =>
 		{
@@ -50,6 +49,13 @@ public class FlowTests : CarScene
 			title.button = Make("Button");
 			title.button.AddComponent<BoxCollider2D>();
 		});
+		return title;
+	}
+
+	[Fact]
+	public void Title_tweens_in_the_language_art_and_the_button_loads_select_after_1_2_seconds()
+	{
+		Title title = TitleScreen(SystemLanguage.Chinese);
 		Host.Run(2f);
 		Assert.Equal(new Vector3(-0.32f, -0.18f, 0f), title.chineseTitle.m_Digger.transform.localPosition);
 		Assert.Equal(new Vector3(-0.095f, 1.924f, 0f), title.chineseTitle.m_Dinosaur.transform.localPosition);
@@ -68,15 +74,7 @@ public class FlowTests : CarScene
 	[Fact]
 	public void Title_uses_the_english_art_for_any_other_language()
 	{
-		Application.systemLanguage = SystemLanguage.Unknown;
-		Title title = null;
-		Host.Build(() =>
-		{
-			title = Add<Title>("Title");
-			title.englishTitle = Kind("English");
-			title.chineseTitle = Kind("Chinese");
-			title.button = Make("Button");
-		});
+		Title title = TitleScreen(SystemLanguage.Unknown);
 		Host.Run(2f);
 		Assert.Equal(new Vector3(-0.456f, -0.65f, 0f), title.englishTitle.m_Digger.transform.localPosition);
 		Assert.Equal(new Vector3(-0.229f, 0.61f, 0f), title.englishTitle.m_Dinosaur.transform.localPosition);
