@@ -280,8 +280,8 @@ namespace UnityEngine
 		public static void InitState(int seed) { s_Random = new System.Random(seed); }
 
 		public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
-		/// <summary>The upper bound is excluded.</summary>
-		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
+		/// <summary>The upper bound is excluded; with the bounds reversed, the lower one is (Range(5, 1) gives 2 to 5).</summary>
+		public static int Range(int min, int max) { return max < min ? s_Random.Next(max + 1, min + 1) : max == min ? min : s_Random.Next(min, max); }
 		public static float value { get { return (float)s_Random.NextDouble(); } }
 	}
 }
