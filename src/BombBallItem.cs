@@ -11,7 +11,7 @@ public class BombBallItem : MonoBehaviour
 				GameObject obj = (GameObject)Instantiate(bomb,transform.position,Quaternion.identity);
 				// The bomb is parented to the cluster's parent, so it outlives this balloon's
 				// destruction.
-				obj.transform.SetParent(transform.parent);
+				obj.transform.SetParent(transform.parent.parent);
 				// Counts the pop before destroying so the cluster can end the poke after six.
 				transform.GetComponentInParent<BombBalls>().BallNumAdd();
 				App.MgrAudio.MultPlay("ballon_break", 1f, 1f);
