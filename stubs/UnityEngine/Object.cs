@@ -13,7 +13,8 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
-		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
+		// A component made with new rather than by AddComponent has no game object: null, as in Unity.
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed || o is Component c && c.m_GameObject == null; }
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public static bool operator ==(Object a, Object b)
