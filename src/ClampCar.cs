@@ -34,6 +34,7 @@ public class ClampCar : BaseCar
     {
         EngineAudioPlay();
         BorderEvent();
+        CarEvent();
         rigidbody2D.centerOfMass = cOMofCar.transform.localPosition;
 
         armaHj = arm_A.GetComponent<HingeJoint2D>();

@@ -98,6 +98,8 @@ public class ClampHammerTests : Scene
 			car.pawPoint = Make("PawPoint", car.arm_C.transform).transform;
 			car.pawUp = Make("PawUp", car.arm_C.transform);
 			car.pawDown = Make("PawDown", car.arm_C.transform);
+			car.wheelParticleTrigger = Trigger("WheelParticleTrigger", t);
+			car._wheelParticle = Add<ParticleSystem>("WheelParticle", t);
 		}, build);
 	}
 
@@ -285,6 +287,26 @@ public class ClampHammerTests : Scene
 		Assert.All(wall.stones, st => Assert.True(!st.rigidbody2D.isKinematic && st.rigidbody2D.velocity.x > 0f && st.rigidbody2D.velocity.y > 0f && st.rigidbody2D.angularVelocity < 0f));
 		Host.Run(2.1f);
 		Assert.All(wall.stones, st => Assert.False(st));
+	}
+
+	[Fact]
+	public void Clamp_wheel_dust_shows_only_while_its_trigger_stays_on_terrain()
+	{
+		ClampCar car = Clamp(() => { });
+		GameObject ground = Make("Ground");
+		ground.tag = "Terrain";
+		Collider2D terrain = ground.AddComponent<BoxCollider2D>();
+		Collider2D stone = Make("Stone").AddComponent<BoxCollider2D>();
+
+		car.wheelParticleTrigger.SendMessage("OnTriggerStay2D", terrain);
+		Assert.Equal(30f, car._wheelParticle.emissionRate);
+		car.wheelParticleTrigger.SendMessage("OnTriggerStay2D", stone);
+		Assert.Equal(0f, car._wheelParticle.emissionRate);
+		car.wheelParticleTrigger.SendMessage("OnTriggerStay2D", terrain);
+		car.wheelParticleTrigger.SendMessage("OnTriggerExit2D", stone);
+		Assert.Equal(30f, car._wheelParticle.emissionRate);
+		car.wheelParticleTrigger.SendMessage("OnTriggerExit2D", terrain);
+		Assert.Equal(0f, car._wheelParticle.emissionRate);
 	}
 
 	[Fact]

@@ -239,6 +239,7 @@ public class TreasureSceneryTests : Scene
 			car.arm_A = car.arm_B = car.arm_C = Make("Arm", go.transform);
 			car.arm_A.AddComponent<HingeJoint2D>();
 			car._wheelParticle = go.AddComponent<ParticleSystem>();
+			car.wheelParticleTrigger = Make("WheelParticleTrigger", go.transform);
 			ice = Add<IceGround>("Ice");
 			ice.haveTrigger = Solid("Have");
 			ice.nohaveTrigger = Solid("NoHave");
