@@ -3,59 +3,75 @@ using UnityEngine;
 /// <summary>Test helper: the drill car and the shears car as their level scenes hold them.</summary>
 public abstract class CarScene : Scene
 {
-	static GameObject Arm(string name, Transform parent)
+	protected static GameObject Body(string name, Transform parent, float x = 0f, float y = 0f, bool kinematic = false)
 	{
-		GameObject arm = Make(name, parent);
-		arm.AddComponent<Rigidbody2D>();
-		arm.AddComponent<HingeJoint2D>();
-		Add<SpriteRenderer>(name + "Sprite", arm.transform);
-		return arm;
+		GameObject go = Make(name, parent, x, y);
+		go.AddComponent<Rigidbody2D>().isKinematic = kinematic;
+		go.AddComponent<BoxCollider2D>();
+		return go;
 	}
 
-	static void Base(BaseCar car)
+	protected static GameObject Arm(string name, Transform parent) { return Part<HingeJoint2D>(name, parent).gameObject.AddComponent<Rigidbody2D>().gameObject; }
+
+	protected static GameObject Sprite(string name, Transform parent, float alpha = 1f)
 	{
-		Transform t = car.transform;
-		car.tag = "Player";
-		car.gameObject.AddComponent<Rigidbody2D>();
-		car.gameObject.AddComponent<BoxCollider2D>();
-		car.cOMofCar = Make("COM", t).transform;
-		car.body = Make("Body", t);
-		car.body.AddComponent<Rigidbody2D>();
-		car.wheels = new[] { Make("Wheel0", t, -1f, -1f), Make("Wheel1", t, 1f, -1f) };
-		foreach (GameObject wheel in car.wheels) wheel.AddComponent<Rigidbody2D>();
-		car.psLeft = Add<ParticleSystem>("psLeft", t);
-		car.psRight = Add<ParticleSystem>("psRight", t);
-		car.bumpTrigger = Make("BumpTrigger", t);
-		car.drivePower = 3f;
+		GameObject go = Make(name, parent);
+		go.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
+		return go;
 	}
 
-	protected static DrillCar DrillCar(float x = 0f)
+	protected static T Part<T>(string name, Transform parent, bool enabled = true) where T : Component
+	{
+		T c = Make(name, parent).AddComponent<T>();
+		if (c is Behaviour b) b.enabled = enabled;
+		return c;
+	}
+
+	protected static T Car<T>(string name, float x) where T : BaseCar
+	{
+		GameObject go = Make(name, null, x, 0f);
+		go.tag = "Player";
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>();
+		T car = go.AddComponent<T>();
+		car.cOMofCar = Make("COM", go.transform, 0f, -0.5f).transform;
+		car.body = Body("Body", go.transform);
+		car.wheels = new[] { Body("WheelL", go.transform, -1f), Body("WheelR", go.transform, 1f) };
+		car.psLeft = Part<ParticleSystem>("psLeft", go.transform);
+		car.psRight = Part<ParticleSystem>("psRight", go.transform);
+		car.bumpTrigger = Body("Bump", go.transform);
+		Make("Bag", go.transform, 0f, 1f).tag = "CarBag";
+		return car;
+	}
+
+	protected static DrillCar DrillRig(float x)
 	{
 		DrillCar car = null;
 		Host.Build(() =>
 		{
-			car = Add<DrillCar>("DrillCar", null, x);
-			Base(car);
-			car.armA = Arm("ArmA", car.transform);
-			car.armB = Arm("ArmB", car.transform);
-			car.armC = Arm("ArmC", car.transform);
-			car.armD = Make("ArmD", car.transform);
-			car.nail = Make("Nail", car.transform);
-			car.nail.AddComponent<Animator>();
+			car = Car<DrillCar>("DrillCar", x);
+			car.drivePower = 5f;
+			car.armA = Arm("Arm_1", car.body.transform);
+			car.armB = Arm("Arm_2", car.armA.transform);
+			car.armC = Arm("Arm_3", car.armB.transform);
+			car.armD = Make("Arm_4", car.body.transform);
+			car.nail = Body("Nail", car.armC.transform, 1f);
+			car.nail.AddComponent<Animator>().enabled = false;
 		});
 		return car;
 	}
 
-	protected static ShearsCar ShearsCar(float x = 0f)
+	protected static ShearsCar ShearsRig(float x)
 	{
 		ShearsCar car = null;
 		Host.Build(() =>
 		{
-			car = Add<ShearsCar>("ShearsCar", null, x);
-			Base(car);
-			car.armA = Arm("ArmA", car.transform);
-			car.armC = Arm("ArmC", car.transform);
-			car.armPar = Make("ArmPar", car.transform);
+			car = Car<ShearsCar>("ShearsCar", x);
+			car.drivePower = 3f;
+			car.armA = Arm("Arm_1", car.body.transform);
+			car.armPar = Make("Arm_2", car.armA.transform);
+			car.armC = Arm("Arm_3", car.armPar.transform);
+			Sprite("Jaw", car.armC.transform).GetComponent<SpriteRenderer>().sortingOrder = 60;
 		});
 		return car;
 	}

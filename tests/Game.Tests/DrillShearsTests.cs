@@ -2,88 +2,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 10 (drill car) and 12 (shears car): the work sites, built as their scenes set them.</summary>
-public class DrillShearsTests : Scene
+public class DrillShearsTests : CarScene
 {
 	// ---- scene parts ----
-
-	static GameObject Body(string name, Transform parent, float x = 0f, float y = 0f, bool kinematic = false)
-	{
-		GameObject go = Make(name, parent, x, y);
-		go.AddComponent<Rigidbody2D>().isKinematic = kinematic;
-		go.AddComponent<BoxCollider2D>();
-		return go;
-	}
-
-	static GameObject Arm(string name, Transform parent) { return Part<HingeJoint2D>(name, parent).gameObject.AddComponent<Rigidbody2D>().gameObject; }
-
-	static GameObject Sprite(string name, Transform parent, float alpha = 1f)
-	{
-		GameObject go = Make(name, parent);
-		go.AddComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
-		return go;
-	}
 
 	static T Site<T>(string name, float x, float y = 0f) where T : Component
 	{
 		GameObject go = Make(name, null, x, y);
 		go.AddComponent<BoxCollider2D>().isTrigger = true;
 		return go.AddComponent<T>();
-	}
-
-	static T Part<T>(string name, Transform parent, bool enabled = true) where T : Component
-	{
-		T c = Make(name, parent).AddComponent<T>();
-		if (c is Behaviour b) b.enabled = enabled;
-		return c;
-	}
-
-	static T Car<T>(string name, float x) where T : BaseCar
-	{
-		GameObject go = Make(name, null, x, 0f);
-		go.tag = "Player";
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>();
-		T car = go.AddComponent<T>();
-		car.cOMofCar = Make("COM", go.transform, 0f, -0.5f).transform;
-		car.body = Body("Body", go.transform);
-		car.wheels = new[] { Body("WheelL", go.transform, -1f), Body("WheelR", go.transform, 1f) };
-		car.psLeft = Part<ParticleSystem>("psLeft", go.transform);
-		car.psRight = Part<ParticleSystem>("psRight", go.transform);
-		car.bumpTrigger = Body("Bump", go.transform);
-		Make("Bag", go.transform, 0f, 1f).tag = "CarBag";
-		return car;
-	}
-
-	static DrillCar DrillRig(float x)
-	{
-		DrillCar car = null;
-		Host.Build(() =>
-		{
-			car = Car<DrillCar>("DrillCar", x);
-			car.drivePower = 5f;
-			car.armA = Arm("Arm_1", car.body.transform);
-			car.armB = Arm("Arm_2", car.armA.transform);
-			car.armC = Arm("Arm_3", car.armB.transform);
-			car.armD = Make("Arm_4", car.body.transform);
-			car.nail = Body("Nail", car.armC.transform, 1f);
-			car.nail.AddComponent<Animator>().enabled = false;
-		});
-		return car;
-	}
-
-	static ShearsCar ShearsRig(float x)
-	{
-		ShearsCar car = null;
-		Host.Build(() =>
-		{
-			car = Car<ShearsCar>("ShearsCar", x);
-			car.drivePower = 3f;
-			car.armA = Arm("Arm_1", car.body.transform);
-			car.armPar = Make("Arm_2", car.armA.transform);
-			car.armC = Arm("Arm_3", car.armPar.transform);
-			Sprite("Jaw", car.armC.transform).GetComponent<SpriteRenderer>().sortingOrder = 60;
-		});
-		return car;
 	}
 
 	static GemItem[] Gems(Transform parent, int count, bool active = true)

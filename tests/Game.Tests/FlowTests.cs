@@ -273,7 +273,7 @@ public class FlowTests : CarScene
 	[Fact]
 	public void Lock_takes_control_3_seconds_into_a_paid_level_and_a_paid_store_gives_it_back()
 	{
-		ShearsCar car = ShearsCar();
+		ShearsCar car = ShearsRig(0f);
 		Level(false);
 		Host.RegisterScene("SelectCar", () => SelectScreen());
 		Host.Run(2.9f);
@@ -299,7 +299,7 @@ public class FlowTests : CarScene
 	[Fact]
 	public void Lock_purchase_paid_while_asked_hands_control_back_and_unlocks_the_scene()
 	{
-		ShearsCar car = ShearsCar();
+		ShearsCar car = ShearsRig(0f);
 		Level(false);
 		Host.Run(3.02f);
 		Assert.Equal(BaseCar.ControlState.LoseControl, car._ControlState);
@@ -311,7 +311,7 @@ public class FlowTests : CarScene
 	[Fact]
 	public void Lock_leaves_control_in_a_free_level()
 	{
-		ShearsCar car = ShearsCar();
+		ShearsCar car = ShearsRig(0f);
 		Level(true);
 		Host.Run(4f);
 		Assert.Equal(BaseCar.ControlState.PlayerControl, car._ControlState);
@@ -351,7 +351,7 @@ public class FlowTests : CarScene
 	public void Destination_takes_the_car_stops_it_plays_the_reward_and_loads_select()
 	{
 		DinosaurAnimation rider = Rider();
-		DrillCar car = DrillCar();
+		DrillCar car = DrillRig(0f);
 		Destination end = End(3);
 		Host.Step();
 
@@ -392,7 +392,7 @@ public class FlowTests : CarScene
 	public void Destination_brakes_the_shears_car_and_ignores_what_is_not_the_player()
 	{
 		Rider();
-		ShearsCar car = ShearsCar();
+		ShearsCar car = ShearsRig(0f);
 		Destination end = End(1);
 		Host.Step();
 		GameObject stone = Make("Stone");

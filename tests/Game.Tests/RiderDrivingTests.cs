@@ -174,14 +174,14 @@ public class RiderDrivingTests : CarScene
 	{
 		MainCamera();
 		DinosaurAnimation rider = Rider();
-		DrillCar car = DrillCar();
+		DrillCar car = DrillRig(0f);
 		Host.Step();
 
 		Touch(car.gameObject, "OnFingerDown", Screen(car, 100f));
 		Assert.Equal("kaichedaiji", Current(rider._SA));
 		Assert.True(car.psLeft.isPlaying);
 		Host.Run(1f);
-		Assert.Equal(3f, car.transform.position.x, 1);
+		Assert.Equal(5f, car.transform.position.x, 1);
 
 		Touch(car.gameObject, "OnFingerUp", Screen(car, 100f));
 		Host.Run(0.28f);
@@ -204,7 +204,7 @@ public class RiderDrivingTests : CarScene
 	{
 		MainCamera();
 		Rider();
-		DrillCar car = DrillCar();
+		DrillCar car = DrillRig(0f);
 		Host.Step();
 		foreach (string tag in new[] { "UI", "PressObj" })
 		{
@@ -225,7 +225,7 @@ public class RiderDrivingTests : CarScene
 	{
 		MainCamera();
 		DinosaurAnimation rider = Rider();
-		DrillCar car = DrillCar();
+		DrillCar car = DrillRig(0f);
 		Host.Step();
 		Collider2D left = Make("LeftBorder").AddComponent<BoxCollider2D>();
 		Collider2D right = Make("RightBorder").AddComponent<BoxCollider2D>();
@@ -256,7 +256,7 @@ public class RiderDrivingTests : CarScene
 	[Fact]
 	public void Driving_landing_on_terrain_thumps_every_time_but_the_borer_skips_its_first()
 	{
-		DrillCar car = DrillCar();
+		DrillCar car = DrillRig(0f);
 		Host.Step();
 		GameObject ground = Make("Ground");
 		ground.tag = "Terrain";
