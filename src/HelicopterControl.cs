@@ -76,9 +76,9 @@ public class HelicopterControl : MonoBehaviour {
 
     private void PositionTween(Vector2 from, Vector2 to, float time, UITweener.Style style)
     {
-        heTween.ResetToBeginning();
         heTween.from = from;
         heTween.to = to;
+        heTween.ResetToBeginning();
         heTween.duration = time;
         heTween.style = style;
         heTween.PlayForward();
