@@ -45,7 +45,11 @@ public class FlyCartsBridgesTests : Scene
 		car.cOMofCar = go.transform;
 		car.wheels = new[] { Body("Wheel", go.transform), Body("Wheel", go.transform) };
 		car.psLeft = car.psRight = Add<ParticleSystem>("Ps");
-		if (car is ClampCar c) c.arm_A = c.arm_B = c.arm_C = Body("Arm", go.transform);
+		if (car is ClampCar c)
+		{
+			c.arm_A = c.arm_B = c.arm_C = Body("Arm", go.transform);
+			c.wheelParticleTrigger = Trigger("WheelParticleTrigger");
+		}
 		return car;
 	}
 
