@@ -28,8 +28,6 @@ namespace UnityEngine
 		public Rigidbody2D rigidbody2D { get { return m_GameObject.rigidbody2D; } }
 		public Collider2D collider2D { get { return m_GameObject.collider2D; } }
 		public Renderer renderer { get { return m_GameObject.renderer; } }
-		public ParticleSystem particleSystem { get { return m_GameObject.particleSystem; } }
-		public AudioSource audio { get { return m_GameObject.audio; } }
 	}
 
 	public class Behaviour : Component
@@ -68,9 +66,6 @@ namespace UnityEngine
 			return Host.StartCoroutine(this, (IEnumerator)Host.Call(this, methodName, value), methodName);
 		}
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.m_Name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.m_Root == routine); }
-		public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 	}
 
 	public class YieldInstruction { }
@@ -81,14 +76,10 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
 		internal string m_Name;
-		internal IEnumerator m_Root;
 		internal readonly System.Collections.Generic.Stack<IEnumerator> m_Stack = new System.Collections.Generic.Stack<IEnumerator>();
 		internal double m_WakeTime;
 		internal Coroutine m_WaitFor;

@@ -200,7 +200,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
 		{
-			Coroutine c = new Coroutine { m_Owner = mb, m_Name = name, m_Root = routine };
+			Coroutine c = new Coroutine { m_Owner = mb, m_Name = name };
 			c.m_Stack.Push(routine);
 			s_Coroutines.Add(c);
 			Advance(c);
@@ -224,7 +224,7 @@ namespace UnityEngine
 				object y = top.Current;
 				if (y is IEnumerator nested) { c.m_Stack.Push(nested); continue; }
 				if (y is Coroutine other) { c.m_WaitFor = other; c.m_WakeTime = 0; return; }
-				// null, WaitForFixedUpdate and WaitForEndOfFrame resume on the next frame.
+				// null resumes on the next frame.
 				c.m_WakeTime = s_Time + (y is WaitForSeconds w ? w.m_Seconds : 1e-5);
 				return;
 			}
@@ -413,7 +413,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 
 		public static Camera main
 		{

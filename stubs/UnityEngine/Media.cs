@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public Material sharedMaterial;
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		/// <summary>Whether a camera sees it: the host sets it, then sends OnBecameVisible or OnBecameInvisible.</summary>
@@ -59,8 +58,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
 		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 	}
 
 	public class Shader : Object
@@ -88,10 +85,7 @@ namespace UnityEngine
 
 	public class Sprite : Object { }
 
-	public class AudioClip : Object
-	{
-		public float length { get; set; }
-	}
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{
@@ -114,10 +108,7 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetTrigger(string name) { parameters[name] = true; }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) ? (int)v : 0; }
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { playing = stateName; }
 	}
 

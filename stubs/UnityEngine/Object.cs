@@ -50,17 +50,6 @@ namespace UnityEngine
 			GameObject go = original as GameObject ?? ((Component)original).gameObject;
 			return Host.Clone(go, position, rotation);
 		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (GameObject go in Host.Objects())
-			{
-				if (!go.activeInHierarchy) continue;
-				T c = go.GetComponent<T>();
-				if (c) return c;
-			}
-			return null;
-		}
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -193,7 +182,5 @@ namespace UnityEngine
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	}
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force, Impulse }
-
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
@@ -18,20 +16,20 @@ namespace UnityEngine
 		public bool fixedAngle;
 		public Vector2 centerOfMass;
 
-		/// <summary>A force changes the velocity by force / mass over one fixed step; an impulse by impulse / mass.</summary>
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+		/// <summary>A force changes the velocity by force / mass over one fixed step.</summary>
+		public void AddForce(Vector2 force)
 		{
-			velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+			velocity += force / mass * Time.fixedDeltaTime;
 		}
 
-		public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force)
+		public void AddRelativeForce(Vector2 relativeForce)
 		{
-			AddForce(transform.rotation * (Vector3)relativeForce, mode);
+			AddForce(transform.rotation * (Vector3)relativeForce);
 		}
 
-		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
+		public void AddTorque(float torque)
 		{
-			angularVelocity += torque / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+			angularVelocity += torque / mass * Time.fixedDeltaTime;
 		}
 	}
 
@@ -41,17 +39,7 @@ namespace UnityEngine
 		internal readonly List<Collider2D> m_Ignored = new List<Collider2D>();
 	}
 
-	public class BoxCollider2D : Collider2D
-	{
-		public Vector2 size = Vector2.one;
-		public Vector2 center;
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius = 0.5f;
-		public Vector2 center;
-	}
+	public class BoxCollider2D : Collider2D { }
 
 	public class PolygonCollider2D : Collider2D { }
 
@@ -71,14 +59,6 @@ namespace UnityEngine
 			a.m_Ignored.Remove(b); b.m_Ignored.Remove(a);
 			if (ignore) { a.m_Ignored.Add(b); b.m_Ignored.Add(a); }
 		}
-
-		public static bool GetIgnoreCollision(Collider2D a, Collider2D b) { return a.m_Ignored.Contains(b); }
-	}
-
-	public struct JointMotor2D
-	{
-		public float motorSpeed;
-		public float maxMotorTorque;
 	}
 
 	public struct JointAngleLimits2D
@@ -92,17 +72,8 @@ namespace UnityEngine
 		public Rigidbody2D connectedBody;
 	}
 
-	public class AnchoredJoint2D : Joint2D
+	public class HingeJoint2D : Joint2D
 	{
-		public Vector2 anchor;
-		public Vector2 connectedAnchor;
-	}
-
-	public class HingeJoint2D : AnchoredJoint2D
-	{
-		public bool useMotor;
-		public bool useLimits;
-		public JointMotor2D motor;
 		public JointAngleLimits2D limits;
 	}
 }

@@ -347,7 +347,7 @@ public class BorerBulldozerTests : Scene
 
 	static Collider2D Stone(string name = "RollStone")
 	{
-		Collider2D c = Add<CircleCollider2D>(name);
+		Collider2D c = Add<BoxCollider2D>(name);
 		c.tag = "RollStone";
 		c.gameObject.AddComponent<Rigidbody2D>();
 		return c;
@@ -432,7 +432,7 @@ public class BorerBulldozerTests : Scene
 		Host.Step();
 		Assert.Equal(-0.1f, car.transform.position.x - x, 3);
 
-		Collider2D dirt = Add<CircleCollider2D>("Dirt");
+		Collider2D dirt = Add<BoxCollider2D>("Dirt");
 		dirt.gameObject.AddComponent<Rigidbody2D>();
 		car.pusher.SendMessage("OnCollisionEnter2D", new Collision2D(dirt));
 		Assert.Equal(Vector2.zero, dirt.rigidbody2D.velocity);

@@ -275,7 +275,8 @@ public class FlowTests : CarScene
 	{
 		ShearsCar car = ShearsRig(0f);
 		Level(false);
-		Host.RegisterScene("SelectCar", () => SelectScreen());
+		SelectCarManage manage = null;
+		Host.RegisterScene("SelectCar", () => manage = SelectScreen());
 		Host.Run(2.9f);
 		Assert.Equal(BaseCar.ControlState.PlayerControl, car._ControlState);
 
@@ -291,13 +292,12 @@ public class FlowTests : CarScene
 		AppStore.SetPaid(true);
 		Assert.True(App.MgrUnlock.CheckUnlock(null));
 		Application.LoadLevel("SelectCar");
-		SelectCarManage manage = Object.FindObjectOfType<SelectCarManage>();
 		Assert.All(manage.m_Cars[1].GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(Color.white, r.color));
 		Assert.All(manage.m_Locks, r => Assert.Equal(0f, r.color.a));
 	}
 
 	[Fact]
-	public void Lock_purchase_paid_while_asked_hands_control_back_and_unlocks_the_scene()
+	public void Lock_purchase_paid_while_asked_hands_control_back()
 	{
 		ShearsCar car = ShearsRig(0f);
 		Level(false);

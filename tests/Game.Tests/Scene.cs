@@ -60,7 +60,7 @@ public abstract class Scene : IDisposable
 	/// <summary>Equal within a thousandth, as float sums of the tweens leave them.</summary>
 	protected static void Near(Vector3 expected, Vector3 actual)
 	{
-		Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
+		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
 	}
 
 	/// <summary>A touch as the host gives it: the object under it, then the finger message to the car.</summary>

@@ -8,7 +8,6 @@ public static class FingerGestures
 {
 	public class Finger
 	{
-		public int Index;
 		public bool IsDown;
 		public Vector2 Position;
 	}
@@ -29,7 +28,7 @@ public static class FingerGestures
 
 	public static Finger GetFinger(int index)
 	{
-		return s_Fingers[index] ?? (s_Fingers[index] = new Finger { Index = index });
+		return s_Fingers[index] ?? (s_Fingers[index] = new Finger());
 	}
 }
 
@@ -42,6 +41,5 @@ public class FingerEvent
 public class DragGesture
 {
 	public ContinuousGesturePhase Phase;
-	public Vector2 Position;
 	public Vector2 DeltaMove;
 }

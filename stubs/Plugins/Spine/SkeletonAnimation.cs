@@ -20,8 +20,6 @@ namespace Spine
 	public class TrackEntry
 	{
 		public string Animation { get; internal set; }
-		public bool Loop { get; internal set; }
-		public float Delay { get; internal set; }
 	}
 
 	public class AnimationState
@@ -32,7 +30,7 @@ namespace Spine
 		/// <summary>Replaces the track's current entry and clears what was queued after it.</summary>
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			TrackEntry entry = new TrackEntry { Animation = animationName, Loop = loop };
+			TrackEntry entry = new TrackEntry { Animation = animationName };
 			m_Current[trackIndex] = entry;
 			GetQueue(trackIndex).Clear();
 			return entry;
@@ -41,7 +39,7 @@ namespace Spine
 		/// <summary>Queues an entry to follow the track's current one.</summary>
 		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
 		{
-			TrackEntry entry = new TrackEntry { Animation = animationName, Loop = loop, Delay = delay };
+			TrackEntry entry = new TrackEntry { Animation = animationName };
 			if (!m_Current.ContainsKey(trackIndex)) m_Current[trackIndex] = entry;
 			else GetQueue(trackIndex).Add(entry);
 			return entry;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeOutQuad, easeInCubic }
+	public enum EaseType { easeOutQuad, easeInCubic }
 
 	Vector3 m_Amount;
 	float m_Time;
@@ -26,7 +26,7 @@ public class iTween : MonoBehaviour
 		iTween tween = target.AddComponent<iTween>();
 		tween.m_Amount = new Vector3(Get(args, "x", 0f), Get(args, "y", 0f), Get(args, "z", 0f));
 		tween.m_Time = Get(args, "time", 1f);
-		tween.m_Ease = args.ContainsKey("easeType") ? (EaseType)args["easeType"] : EaseType.linear;
+		tween.m_Ease = (EaseType)args["easeType"];
 	}
 
 	static float Get(Hashtable args, string key, float fallback)
@@ -38,7 +38,7 @@ public class iTween : MonoBehaviour
 	{
 		m_Elapsed += Time.deltaTime;
 		float t = m_Time > 0f ? Mathf.Clamp01(m_Elapsed / m_Time) : 1f;
-		float done = m_Ease == EaseType.easeOutQuad ? -t * (t - 2f) : m_Ease == EaseType.easeInCubic ? t * t * t : t;
+		float done = m_Ease == EaseType.easeOutQuad ? -t * (t - 2f) : t * t * t;
 		transform.Translate(m_Amount * (done - m_Done), Space.Self);
 		m_Done = done;
 		if (t >= 1f) Destroy(this);
