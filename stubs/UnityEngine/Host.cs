@@ -158,7 +158,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a message method found by name on the class or its bases, public or not.</summary>
-		public static object Call(MonoBehaviour mb, string name, object value)
+		internal static object Call(MonoBehaviour mb, string name, object value)
 		{
 			Type type = mb.GetType();
 			string key = type.FullName + ":" + name;
