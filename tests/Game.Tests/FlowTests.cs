@@ -271,7 +271,7 @@ public class FlowTests : CarScene
 	}
 
 	[Fact]
-	public void Lock_takes_control_3_seconds_into_a_paid_level_and_a_paid_store_gives_it_back()
+	public void Lock_takes_control_3_seconds_into_a_level_that_is_not_free_and_a_paid_store_unlocks()
 	{
 		ShearsCar car = ShearsRig(0f);
 		Level(false);
