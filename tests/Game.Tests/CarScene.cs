@@ -1,9 +1,9 @@
 using UnityEngine;
 
-/// <summary>Test helper: the drill car and the shears car as their level scenes hold them.</summary>
+/// <summary>Test helper: a player car with the parts every car's Start reads, and the drill and shears cars.</summary>
 public abstract class CarScene : Scene
 {
-	protected static GameObject Body(string name, Transform parent, float x = 0f, float y = 0f, bool kinematic = false)
+	protected static GameObject Body(string name, Transform parent = null, float x = 0f, float y = 0f, bool kinematic = false)
 	{
 		GameObject go = Make(name, parent, x, y);
 		go.AddComponent<Rigidbody2D>().isKinematic = kinematic;

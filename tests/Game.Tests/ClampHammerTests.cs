@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 11 (clamp car) and 13 (hammer truck).</summary>
-public class ClampHammerTests : Scene
+public class ClampHammerTests : CarScene
 {
 	/// <summary>NGUI's click: only an active object whose collider (if any) is on can be hit.</summary>
 	static bool Click(GameObject go)
@@ -34,11 +34,10 @@ public class ClampHammerTests : Scene
 		return b;
 	}
 
-	static GameObject Body(string name, Transform parent = null, float x = 0f, float y = 0f, bool kinematic = false)
+	/// <summary>A body that is drawn.</summary>
+	new static GameObject Body(string name, Transform parent = null, float x = 0f, float y = 0f, bool kinematic = false)
 	{
-		GameObject go = Make(name, parent, x, y);
-		go.AddComponent<Rigidbody2D>().isKinematic = kinematic;
-		go.AddComponent<BoxCollider2D>();
+		GameObject go = CarScene.Body(name, parent, x, y, kinematic);
 		go.AddComponent<SpriteRenderer>();
 		return go;
 	}
@@ -68,14 +67,7 @@ public class ClampHammerTests : Scene
 		MainCamera();
 		Host.Build(() =>
 		{
-			car = Add<T>(typeof(T).Name);
-			Transform t = car.transform;
-			car.tag = "Player";
-			car.gameObject.AddComponent<Rigidbody2D>();
-			car.gameObject.AddComponent<BoxCollider2D>();
-			car.cOMofCar = Make("COM", t, 0f, -0.5f).transform;
-			car.bumpTrigger = Trigger("BumpTrigger", t);
-			car.wheels = new[] { Make("Wheel0", t, -1f, -1f), Make("Wheel1", t, 1f, -1f) };
+			car = Car<T>(typeof(T).Name, 0f);
 			car.drivePower = 5f;
 			parts(car);
 			build();

@@ -5,7 +5,7 @@ using Xunit;
 using CS = BaseCar.ControlState;
 
 /// <summary>Jobs 15-17: flying vehicles, carts, bridges and lifts.</summary>
-public class FlyCartsBridgesTests : Scene
+public class FlyCartsBridgesTests : CarScene
 {
 	readonly Dictionary<string, AudioSource> m_Played = new Dictionary<string, AudioSource>();
 
@@ -19,14 +19,6 @@ public class FlyCartsBridgesTests : Scene
 		return c.gameObject;
 	}
 
-	static GameObject Body(string name, Transform parent = null, float x = 0f, float y = 0f)
-	{
-		GameObject go = Make(name, parent, x, y);
-		go.AddComponent<Rigidbody2D>();
-		go.AddComponent<BoxCollider2D>();
-		return go;
-	}
-
 	static Collider2D Tagged(string tag)
 	{
 		GameObject go = Body(tag);
@@ -37,17 +29,11 @@ public class FlyCartsBridgesTests : Scene
 	/// <summary>The player's car with what the cars' own Start reads.</summary>
 	static T Car<T>(float x = 0f, float y = 0f) where T : BaseCar
 	{
-		GameObject go = Body(typeof(T).Name, null, x, y);
-		go.tag = "Player";
-		T car = go.AddComponent<T>();
-		car.body = Body("Body", go.transform);
-		car.bumpTrigger = Trigger("Bump");
-		car.cOMofCar = go.transform;
-		car.wheels = new[] { Body("Wheel", go.transform), Body("Wheel", go.transform) };
-		car.psLeft = car.psRight = Add<ParticleSystem>("Ps");
+		T car = Car<T>(typeof(T).Name, x);
+		car.transform.localPosition = new Vector3(x, y, 0f);
 		if (car is ClampCar c)
 		{
-			c.arm_A = c.arm_B = c.arm_C = Body("Arm", go.transform);
+			c.arm_A = c.arm_B = c.arm_C = Body("Arm", car.transform);
 			c.wheelParticleTrigger = Trigger("WheelParticleTrigger");
 		}
 		return car;
