@@ -43,13 +43,14 @@ public class BigPOP : MonoBehaviour {
 					this.gameObject.SetActive(false);
 				});
 
-				// Runs even when no car was picked up, so m_BaseCar must have been set by an
-				// earlier pickup.
+				// A bubble that never picked a car up has none to let go.
+				if (m_BaseCar == null) return;
 				TweenScale.Begin(m_BaseCar,0.5f, Vector2.one);
 				
 				m_BaseCar.transform.parent = null;
 
 				m_BaseCar.rigidbody2D.isKinematic=false;
+				m_BaseCar = null;
 			}
 			// Hitting an idle bubble pops that one and leaves this bubble intact.
 			if (other.name == "BigPOP") {

@@ -1002,6 +1002,7 @@ public class BorerCar : BaseCar
         // when upside down), mirrored to 315 or 225 when facing left. For example, rotZ 20 gives
         // (20 - 45) / 50, so 0.5 seconds.
         int rotV = 50;
+        rotTime = 0;
         float rotZ = transform.localEulerAngles.z;
         if (carScaleX > 0)
         {
@@ -1035,7 +1036,7 @@ public class BorerCar : BaseCar
                 }
             }
         }
-        // If no turn was needed, rotTime still holds the value from the previous exit.
+        // If no turn was needed, rotTime is 0 and the exit goes on at once.
         yield return new WaitForSeconds(rotTime);
         App.MgrAudio.MultPlay("engine_rev_short", 1f, 1f);
         crownAnim.SetBool("isWork", true);

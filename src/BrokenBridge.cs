@@ -56,6 +56,8 @@ public class BrokenBridge : MonoBehaviour {
 			if(other.tag == "Player")
 			{
 				recoveryTrigger.collider2D.enabled = false;
+				// A drop that still runs stops here, or it would drop or hide the rebuilt stones.
+				StopAllCoroutines();
 				// Re-arms the drop trigger only after the recovery trigger shuts itself off, so
 				// each cycle is drop then recover.
 				gameObject.collider2D.enabled = true;
@@ -69,6 +71,8 @@ public class BrokenBridge : MonoBehaviour {
                     stones[ii].transform.localRotation = Quaternion.EulerAngles(0, 0, 0);
                     stones[ii].transform.localScale = Vector3.one;
 					stones[ii].rigidbody2D.isKinematic = true;
+					TweenAlpha fade = stones[ii].GetComponent<TweenAlpha>();
+					if (fade != null) fade.enabled = false;
 					stones[ii].GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
 					stones[ii].SetActive(true);
 				}

@@ -212,6 +212,8 @@ public class BulldozerCar : BaseCar
 		MyTween.RotationPlay (armA, 0.2f, Quaternion.Euler (new Vector3 (0, 0, 95)), UITweener.Method.Linear, UITweener.Style.Once, 0);
 		speedRatio = 1;
 		pusher.SetActive (false);
+		// The inactive pusher gets no exit from a big stone it still touches, so its loop stops here.
+		App.MgrAudio.Stop ("rolling_stone_loop");
 		MyTween.RotationPlay (armC, 0.1f, Quaternion.Euler (new Vector3 (0, 0, 98)), UITweener.Method.Linear, UITweener.Style.Once, 0.2f);
 	}
 }

@@ -96,10 +96,10 @@ public static class Ferr_JSON
 		int depth = 0;
 		for(int i = 0; i < aText.Length; i++)
 		{
-			// A quote toggles string state. Brackets below are counted even inside quotes.
+			// A quote toggles string state. Brackets below are counted only outside quotes.
 			if( aText[i] == '\"' ) inCStr = !inCStr;
-			if( aText[i] == '{' || aText[i] == '[' ) depth++;
-			if( aText[i] == '}' || aText[i] == ']' ) depth--;
+			if( !inCStr && (aText[i] == '{' || aText[i] == '[') ) depth++;
+			if( !inCStr && (aText[i] == '}' || aText[i] == ']') ) depth--;
 			// With aOuterOnly a delimiter splits only at depth 0 or below. Delimiters inside
 			// quotes never split, e.g. a,[b,c] on ',' gives "a" and "[b,c]".
 			if( (!aOuterOnly || depth <= 0) && !inCStr && aText[i] == aDelimeter )

@@ -15,15 +15,13 @@ public class FollowTarget : MonoBehaviour {
     public Vector2 minBorder;
 
 	void Update () {
-        // target must be assigned, because this line reads it before the null check below.
-        targetPosition = new Vector3(this.target.position.x + this.deviation.x, this.target.position.y + this.deviation.y, this.deviation.z);
+        if (target != null)
+            targetPosition = new Vector3(this.target.position.x + this.deviation.x, this.target.position.y + this.deviation.y, this.deviation.z);
         if (isFollow && target != null)
         {
-            // Only z is damped. x and y snap straight to the target, so sideways tracking has no
-            // lag.
             if (isSmooth)
             {
-                    transform.position = new Vector3(targetPosition.x, targetPosition.y ,Mathf.SmoothDamp(transform.position.z, targetPosition.z, ref velocity.z, smoothTime));
+                    transform.position = new Vector3(Mathf.SmoothDamp(transform.position.x, targetPosition.x, ref velocity.x, smoothTime), Mathf.SmoothDamp(transform.position.y, targetPosition.y, ref velocity.y, smoothTime) ,Mathf.SmoothDamp(transform.position.z, targetPosition.z, ref velocity.z, smoothTime));
             }
             else
             {

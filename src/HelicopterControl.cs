@@ -48,7 +48,9 @@ public class HelicopterControl : MonoBehaviour {
                 PositionTween(new Vector2(0f, 0f), new Vector2(-9f, -11.5f), 2f, UITweener.Style.Once);
                 App.MgrTool.YieldMethod(2, delegate
                 {
-                    PositionTween(new Vector2(-9f, -11.5f), new Vector2(-9f, -11f), 2f, UITweener.Style.PingPong);
+                    // Once the flight has started, the physics move the helicopter, not the bob.
+                    if (_helicopterState == HelicopterState.None)
+                        PositionTween(new Vector2(-9f, -11.5f), new Vector2(-9f, -11f), 2f, UITweener.Style.PingPong);
                 });
                 _baseCar = other.GetComponent<BaseCar>();
             }

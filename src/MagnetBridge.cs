@@ -46,8 +46,8 @@ public class MagnetBridge : MonoBehaviour
 
     void Start()
     {
-        // isSee only gates the chain loop sound, so the loop is heard only while the board is on
-        // screen.
+        // isSee only gates the start of the chain loop sound, so the loop starts only while the
+        // board is on screen.
         VisibleEvent.Get(magnetBoard).Event_BecameVisible += () => { isSee = true; };
         VisibleEvent.Get(magnetBoard).Event_BecameInvisible += () => { isSee = false; };
 
@@ -325,8 +325,7 @@ public class MagnetBridge : MonoBehaviour
             yield return new WaitForSeconds(0.3f);
         }
 
-        if (isSee)
-            App.MgrAudio.Stop("chain_2_loop");
+        App.MgrAudio.Stop("chain_2_loop");
 
         chains[chains.Length - 5].rigidbody2D.isKinematic = true;
         chains[chains.Length - 5].transform.localRotation = Quaternion.Euler(0, 0, 0);

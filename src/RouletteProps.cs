@@ -528,26 +528,26 @@ public class RouletteProps : MonoBehaviour
 		rouletteAngleZ = roulette.localEulerAngles.z;//rouletteAngleZ的取值范围0--360
 		// The target angle is compared with the half-circle from the current angle, so the wheel
 		// turns the shorter way. For example, current 300 gives 120; a target of 200 lies in (120,
-		// 300] and gives +0.4.
+		// 300] and gives -0.4.
 		float targetAngle2 = (rouletteAngleZ + 180) % 360;	//得到当前角度的另外180角度值，为了寻找走另外180度为最近路径时寻找角度范围
 		
 		if(rouletteAngleZ >= 180){
 			if(this.targetAngle <= rouletteAngleZ && this.targetAngle > targetAngle2)
 			{
-				rotCount = 0.4f;		//转盘每0.4秒转动的最终值设为正值
-			}
-			else
-			{
-				rotCount = -0.4f;
-			}
-		}else{
-			if(this.targetAngle > rouletteAngleZ && this.targetAngle <= targetAngle2)
-			{
-				rotCount = -0.4f;	//转盘每0.4秒转动的最终值设为负值
+				rotCount = -0.4f;		//转盘每0.4秒转动的最终值设为负值
 			}
 			else
 			{
 				rotCount = 0.4f;
+			}
+		}else{
+			if(this.targetAngle > rouletteAngleZ && this.targetAngle <= targetAngle2)
+			{
+				rotCount = 0.4f;	//转盘每0.4秒转动的最终值设为正值
+			}
+			else
+			{
+				rotCount = -0.4f;
 			}
 		}
 	}

@@ -24,6 +24,7 @@ public class Scissors : MonoBehaviour {
 		TweenAlpha.Begin(scissorUp,0.3f,0f);
 		TweenAlpha.Begin(scissorDown,0.3f,0f);
 		ScissorsAnim.SetBool("isPlay",false);
+		CancelInvoke("ScissorsAnimPlay");
 
 		this.gameObject.collider2D.enabled=false;
 	}
@@ -35,6 +36,7 @@ public class Scissors : MonoBehaviour {
 	public IEnumerator DestoryScissors()
 	{
 		ScissorsAnim.SetBool("isPlay",false);
+		CancelInvoke("ScissorsAnimPlay");
 		this.gameObject.collider2D.enabled=false;
 
 		yield return new WaitForSeconds(0.1f);

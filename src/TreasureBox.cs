@@ -33,6 +33,7 @@ public class TreasureBox : MonoBehaviour
 
 		UIEventListener.Get (gem).onClick += (GameObject go) => {
 			App.MgrAudio.Play ("item_click_3", false, 1f, 1f);
+			gem.collider2D.enabled = false;
 			App.MgrTool.TweenPress (gem, 0.2f, 1.2f);
 			StartCoroutine (GemsMove ());
 			gemGlitter.SetActive (false);

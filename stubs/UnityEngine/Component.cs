@@ -66,6 +66,7 @@ namespace UnityEngine
 			return Host.StartCoroutine(this, (IEnumerator)Host.Call(this, methodName, value), methodName);
 		}
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.m_Name == methodName); }
+		public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 	}
 
 	public class YieldInstruction { }

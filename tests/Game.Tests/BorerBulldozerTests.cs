@@ -442,6 +442,9 @@ public class BorerBulldozerTests : Scene
 		Assert.True(loop.isPlaying && loop.loop && big.rigidbody2D.velocity.x > 0f);
 		car.pusher.SendMessage("OnCollisionExit2D", new Collision2D(big));
 		Assert.False(loop.isPlaying);
+		car.pusher.SendMessage("OnCollisionEnter2D", new Collision2D(big));
+		car.CarWorkEnd(); // the pusher goes while it still touches the big stone
+		Assert.False(loop.isPlaying);
 	}
 
 	[Fact]

@@ -568,6 +568,12 @@ public class DrillShearsTests : CarScene
 		Host.Run(0.2f);
 		site.obstacle.SendMessage("OnCollisionEnter2D", hit);
 		Assert.Equal(2, Sounds.FindAll(n => n == "player_hit").Count);
+
+		Enter(site.gameObject, car); // in and out again within half a second
+		Host.Run(0.2f);
+		Exit(site.gameObject, car);
+		Host.Run(0.6f);
+		Assert.False(site.scissorsTrigger.collider2D.enabled || site.scissorsTrigger.GetComponent<Animator>().GetBool("isPlay"));
 	}
 
 	[Fact]

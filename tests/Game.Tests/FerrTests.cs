@@ -31,6 +31,11 @@ public class FerrTests
 		string text = json.ToString();
 		Assert.Equal("{\"name\":\"borer, big\",\"speed\":2.5,\"free\":false,\"pos\":{\"x\":-1,\"y\":300},\"levels\":[1,\"two\",[true]]}", text);
 		Assert.Equal(text, Ferr_JSON.Parse(text).ToString());
+
+		json = Ferr_JSON.Parse("{\"face\": \":-{\", \"n\": [1, 2]}");
+		Assert.False(Ferr_JSON.failed);
+		Assert.Equal(":-{", (string)json["face"]);
+		Assert.Equal(2f, (float)json["n"][1]);
 	}
 
 	[Fact]

@@ -407,6 +407,12 @@ public class FlyCartsBridgesTests : CarScene
 		Assert.All(bb.stones, st => Assert.True(st.activeSelf && st.rigidbody2D.isKinematic && st.layer == 10));
 		Assert.Equal(new Vector3(2f, 0f, 0f), bb.stones[2].transform.localPosition);
 		Assert.Equal(1f, bb.stones[2].GetComponent<SpriteRenderer>().color.a);
+
+		Enter(bb.gameObject, car); // dropping again, rebuilt while stones still fall
+		Host.Run(1.01f);
+		Enter(bb.recoveryTrigger, car);
+		Host.Run(3f);
+		Assert.All(bb.stones, st => Assert.True(st.activeSelf && st.layer == 10 && st.GetComponent<SpriteRenderer>().color.a == 1f));
 	}
 
 	TwinBridge Twin()
@@ -690,8 +696,12 @@ public class FlyCartsBridgesTests : CarScene
 		MagnetBridge mb = Magnet(true);
 		ClampCar car = Car<ClampCar>(-1f);
 		Host.Step();
+		mb.magnetBoard.SendMessage("OnBecameVisible");
 		Enter(mb.upTrigger, car); // chains in, the slider goes left
+		Assert.True(m_Played["chain_2_loop"].isPlaying);
+		mb.magnetBoard.SendMessage("OnBecameInvisible"); // and it leaves the screen on the way
 		Host.Run(0.95f);
+		Assert.False(m_Played["chain_2_loop"].isPlaying);
 		Assert.Equal(-0.5f, Y(mb.chains[2]), 3);
 		Host.Run(2.5f);
 		Assert.Equal(-10f, mb.magnetPoint.transform.localPosition.x, 2);

@@ -80,6 +80,7 @@ public class TreasureSceneryTests : Scene
 		Assert.Contains("open_small_wood_box", Sounds);
 
 		Assert.True(Click(gem));
+		Assert.False(Click(gem)); // a second tap finds it off
 		Host.Run(1.7f);
 		foreach (GameObject g in gems)
 		{
@@ -221,6 +222,13 @@ public class TreasureSceneryTests : Scene
 		car.transform.position = new Vector3(5, 3, 0);
 		Host.Step();
 		Assert.Equal(new Vector3(6, 5, -10), ft.transform.position);
+
+		ft.borderLimit = true; // the car is gone: the camera still keeps inside the border
+		ft.maxBorder = new Vector2(4, 4);
+		ft.target = null;
+		Host.Step();
+		Host.Step();
+		Assert.Equal(new Vector3(4, 4, -10), ft.transform.position);
 	}
 
 	[Fact]
@@ -538,7 +546,7 @@ public class TreasureSceneryTests : Scene
 	}
 
 	[Fact]
-	public void Camera_borders_clamp_unfollowed_and_smooth_follow_damps_depth_only()
+	public void Camera_borders_clamp_unfollowed_and_smooth_follow_damps()
 	{
 		GameObject car = Player();
 		FollowTarget ft = null;
@@ -555,7 +563,7 @@ public class TreasureSceneryTests : Scene
 		ft.isFollow = true; ft.borderLimit = false; ft.isSmooth = true;
 		ft.transform.position = new Vector3(0, 0, -20);
 		Host.Step();
-		Assert.Equal(9f, ft.transform.position.x);
+		Assert.InRange(ft.transform.position.x, 0.01f, 8.99f);
 		Assert.InRange(ft.transform.position.z, -19.99f, -10.01f);
 	}
 
