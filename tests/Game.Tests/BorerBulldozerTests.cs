@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 9 (borer, dig signs, caves, hole eyes) and 14 (bulldozer, push stones, stone crushers).</summary>
+/// <summary>The borer (dig signs, caves, hole eyes) and the bulldozer (push stones, stone crushers).</summary>
 public class BorerBulldozerTests : Scene
 {
 	// ---- Borer ----

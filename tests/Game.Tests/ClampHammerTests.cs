@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 11 (clamp car) and 13 (hammer truck).</summary>
+/// <summary>The clamp car and the hammer truck.</summary>
 public class ClampHammerTests : CarScene
 {
 	/// <summary>NGUI's click: only an active object whose collider (if any) is on can be hit.</summary>
@@ -59,7 +59,7 @@ public class ClampHammerTests : CarScene
 		return cart;
 	}
 
-	/// <summary>The car with its parts, the rider and the camera, built with the job's objects, then started.</summary>
+	/// <summary>The car with its parts, the rider and the camera, built with the test's objects, then started.</summary>
 	static T Level<T>(Action<T> parts, Action build) where T : BaseCar
 	{
 		T car = null;

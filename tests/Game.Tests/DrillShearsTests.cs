@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 (drill car) and 12 (shears car): the work sites, built as their scenes set them.</summary>
+/// <summary>The drill car and the shears car: the work sites, built as their scenes set them.</summary>
 public class DrillShearsTests : CarScene
 {
 	// ---- scene parts ----
@@ -252,7 +252,7 @@ public class DrillShearsTests : CarScene
 		Assert.Equal("Bag", gem.transform.parent.name);
 	}
 
-	// ---- job 10: drill car ----
+	// ---- drill car ----
 
 	[Fact]
 	public void Drill_car_drills_the_stone_above_and_it_breaks_into_clickable_gems()
@@ -313,7 +313,7 @@ public class DrillShearsTests : CarScene
 		Assert.True(balls.collider2D.enabled);
 	}
 
-	// ---- job 12: shears car ----
+	// ---- shears car ----
 
 	[Fact]
 	public void Shears_cut_the_stone_below_and_it_breaks_into_a_clickable_gem()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 6: logo, title, title road, select screen, full-version lock, level end.</summary>
+/// <summary>Logo, title, title road, select screen, full-version lock, level end.</summary>
 public class FlowTests : CarScene
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using CS = BaseCar.ControlState;
 
-/// <summary>Jobs 15-17: flying vehicles, carts, bridges and lifts.</summary>
+/// <summary>Flying vehicles, carts, bridges and lifts.</summary>
 public class FlyCartsBridgesTests : CarScene
 {
 	readonly Dictionary<string, AudioSource> m_Played = new Dictionary<string, AudioSource>();
@@ -68,7 +68,7 @@ public class FlyCartsBridgesTests : CarScene
 		return it;
 	}
 
-	// ---- job 15: flying vehicles ----
+	// ---- flying vehicles ----
 
 	FlightVehicle Flight()
 	{
@@ -214,7 +214,7 @@ public class FlyCartsBridgesTests : CarScene
 		Assert.Equal(new Vector2(8f, -2.5f), hc.helicopter.rigidbody2D.velocity);
 	}
 
-	// ---- job 16: carts ----
+	// ---- carts ----
 
 	TransferCar Transfer(out HammerCar hammer)
 	{
@@ -370,7 +370,7 @@ public class FlyCartsBridgesTests : CarScene
 		Assert.Equal(2f, cart.velocity.x);
 	}
 
-	// ---- job 17: bridges and lifts ----
+	// ---- bridges and lifts ----
 
 	BrokenBridge Broken(bool recover, bool disappear)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The managers and event helpers that every job goes through.</summary>
+/// <summary>The managers and event helpers that the rest of the game goes through.</summary>
 public class ManagerTests : Scene
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7 and 8: the rider dinosaur, touch driving and the borders.</summary>
+/// <summary>The rider dinosaur, touch driving and the borders.</summary>
 public class RiderDrivingTests : CarScene
 {
 	static string Current(SkeletonAnimation sa) { return sa.state.GetCurrent(0).Animation; }

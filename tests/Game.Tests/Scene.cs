@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Test helper: a fresh scene on the engine stand-in for each test, with the objects a job needs
+/// Test helper: a fresh scene on the engine stand-in for each test, with the objects a test needs
 /// and a record of the sounds played and the levels loaded.
 /// </summary>
 public abstract class Scene : IDisposable

@@ -37,7 +37,7 @@ public class TreasureSceneryTests : Scene
 		return car;
 	}
 
-	// ---- job 18: treasure ----
+	// ---- treasure ----
 
 	[Fact]
 	public void TreasureBox_opens_on_tap_and_its_gems_fly_into_the_bag()
@@ -211,7 +211,7 @@ public class TreasureSceneryTests : Scene
 		Assert.True(On(w.stop[0]));
 	}
 
-	// ---- job 19: scenery and guides ----
+	// ---- scenery and guides ----
 
 	[Fact]
 	public void FollowTarget_keeps_the_camera_on_the_car()
@@ -355,7 +355,7 @@ public class TreasureSceneryTests : Scene
 		Assert.Same(fill._Tex, fill.renderer.sharedMaterial.mainTexture);
 	}
 
-	// ---- job 20: finger hints ----
+	// ---- finger hints ----
 
 	static FingerTipClick Finger(string name, Transform parent)
 	{
