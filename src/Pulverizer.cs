@@ -66,7 +66,7 @@ public class Pulverizer : MonoBehaviour
 			distanceTrigger.collider2D.enabled = false;
 			TweenAlpha.Begin (lightCircle, 1, 0);
 			// The drill is sent to a point dis units left of this object's x.
-			drillCar.CarDrillWork (gameObject, base.transform.position.x - dis, DrillCar.WorkingSite.PickStone);
+			drillCar.CarDrillWork (gameObject, transform.position.x - dis, DrillCar.WorkingSite.PickStone);
 		};
 	}
 

@@ -150,7 +150,7 @@ public class RouletteProps : MonoBehaviour
 				
 				// Each stop trigger sets its own table of wheel Z angles, so the same switch index
 				// maps to a different target depending on which room holds the car.
-				roomAngle = new float[3]{(float)0, (float)256, (float)177};//0开关为正解
+				roomAngle = new float[3]{0, 256, 177};//0开关为正解
 				// The 3.2 second delay keeps the other switches and near triggers disabled until
 				// the 3 second camera and car move in CarToRouletter ends.
 				StartCoroutine(SwitchBarChange(mySwitchs[flagSwitchNum], 3.2f));
@@ -168,7 +168,7 @@ public class RouletteProps : MonoBehaviour
 				flagRoomNum = 1;
 				if(flagSwitchNum > 3) flagSwitchNum = 1;
 				
-				roomAngle = new float[3]{(float)104, (float)0, (float)281};//1开关为正解
+				roomAngle = new float[3]{104, 0, 281};//1开关为正解
 				StartCoroutine(SwitchBarChange(mySwitchs[flagSwitchNum], 3.2f));
 				
 				if(other.gameObject.transform.position.x > stopTrigger[1].transform.position.x)
@@ -184,7 +184,7 @@ public class RouletteProps : MonoBehaviour
 				flagRoomNum = 2;
 				if(flagSwitchNum > 3) flagSwitchNum = 2;
 				
-				roomAngle = new float[3]{(float)183, (float)79, (float)0};//2开关为正解
+				roomAngle = new float[3]{183, 79, 0};//2开关为正解
 				StartCoroutine(SwitchBarChange(mySwitchs[flagSwitchNum], 3.2f));
 				
 				if(other.gameObject.transform.position.x > stopTrigger[2].transform.position.x)

@@ -152,7 +152,7 @@ public class ShearsCar : BaseCar
         {
             return;
         }
-		Vector2 carPosition = (Vector2)Camera.main.WorldToScreenPoint(gameObject.transform.position);
+		Vector2 carPosition = Camera.main.WorldToScreenPoint(gameObject.transform.position);
 		Vector2 fingerPos = fingerEvent.Position;
 		if (fingerPos.x >= carPosition.x)
 		{
