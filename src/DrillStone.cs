@@ -268,17 +268,14 @@ public class DrillStone : MonoBehaviour
     {
         #region 调整显示层级，使碎石零件显示在其他零件的前面
         stoneParticleTrigger.collider2D.enabled = true;
-        SpriteRenderer tempRenderer = m_Stone.GetComponent<SpriteRenderer>();
         // Raising by 30 puts the stone and rubble in front of the other parts; otherStoneP drops
         // by the same 30 later, so the two changes must stay paired.
-        tempRenderer.sortingOrder += 30;
+        m_Stone.GetComponent<SpriteRenderer>().sortingOrder += 30;
         gemstoneP.gameObject.SetActive(true);
-        SpriteRenderer tempRenderer2 = otherStoneP.GetComponent<SpriteRenderer>();
-        tempRenderer2.sortingOrder += 30;
+        otherStoneP.GetComponent<SpriteRenderer>().sortingOrder += 30;
         for (int i = 0; i < damagedStones.Length; i++)
         {
-            SpriteRenderer tempRenderer3 = damagedStones[i].GetComponent<SpriteRenderer>();
-            tempRenderer3.sortingOrder += 30;
+            damagedStones[i].GetComponent<SpriteRenderer>().sortingOrder += 30;
         }
         #endregion
         yield return new WaitForSeconds(2);
@@ -309,8 +306,7 @@ public class DrillStone : MonoBehaviour
         damagedStones[2].rigidbody2D.AddForce(new Vector2(Random.Range(50, 80), Random.Range(40, 50) * 10));
 
         yield return new WaitForSeconds(0.2f);
-        SpriteRenderer tempRenderer4 = otherStoneP.GetComponent<SpriteRenderer>();
-        tempRenderer4.sortingOrder -= 30;
+        otherStoneP.GetComponent<SpriteRenderer>().sortingOrder -= 30;
         yield return new WaitForSeconds(0.3f);
         for (int i = 0; i < damagedStones.Length; i++)
         {
