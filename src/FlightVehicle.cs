@@ -177,10 +177,10 @@ public class FlightVehicle : MonoBehaviour
         }
         else
         {
-            Vector2 _vector2 = Camera.main.WorldToScreenPoint(gameObject.transform.position);
+            Vector2 carPos = Camera.main.WorldToScreenPoint(gameObject.transform.position);
             // A touch right of the platform's screen position pushes right, left of it pushes
             // left.
-            if (fingerEvent.Position.x >= _vector2.x)
+            if (fingerEvent.Position.x >= carPos.x)
             {
                 _vehicleState = VehicleState.FingerRight;
             }

@@ -94,9 +94,9 @@ public class RouletteProps : MonoBehaviour
 	
 	private void ExitButtonPosition()
 	{
-		Vector3 m_ScreenBottomLeft = Camera.main.ScreenToWorldPoint(
+		Vector3 m_ScreenTopRight = Camera.main.ScreenToWorldPoint(
 			new Vector3(Screen.width, Screen.height, 32));
-		exitButton.transform.position = m_ScreenBottomLeft + new Vector3(-3.5f, -3.5f, 0);
+		exitButton.transform.position = m_ScreenTopRight + new Vector3(-3.5f, -3.5f, 0);
 	}
 	
 	private void ExitButtonShow()
