@@ -635,22 +635,22 @@ public class BorerBulldozerTests : Scene
 		Host.Run(20f);
 		foreach (PushStoneCrushing c in cs)
 		{
-			bool third = c._stoneCrushingmode == PushStoneCrushing.StoneCrushingMode.Third;
+			bool isThird = c._stoneCrushingmode == PushStoneCrushing.StoneCrushingMode.Third;
 			Assert.True(Clickable(c.gems[0]) && Clickable(c.gems[1]), c._stoneCrushingmode.ToString());
-			Assert.Equal(third, (bool)c._mineCar);
+			Assert.Equal(isThird, (bool)c._mineCar);
 			Assert.Equal("MixingRedStone3Animation", c.anim.mixingRedStone.playing);
 		}
-		PushStoneCrushing second = cs[0], third3 = cs[1], fourth = cs[2], fifth = cs[3];
+		PushStoneCrushing second = cs[0], third = cs[1], fourth = cs[2], fifth = cs[3];
 		Assert.Equal(new Vector3(-5.9f, -1.66f, 0f), second.transporter.transform.localPosition);
 		Assert.Equal(270f, second.transporter.transform.localEulerAngles.z, 1);
 		Assert.True(second.baffle.activeSelf && second.anim.mixingRedStone.enabled);
 		Assert.All(second.gearsTween, g => Assert.False(g.enabled));
 
-		Assert.Equal(new Vector3(5f, -7f, 0f), third3.gems[0].transform.parent.localPosition);
-		Assert.Equal("DetritusWater3Animation", third3.anim.detritusWater.playing);
-		Assert.True(third3.anim.detritusWater.enabled && third3.gearsTween[0].enabled);
+		Assert.Equal(new Vector3(5f, -7f, 0f), third.gems[0].transform.parent.localPosition);
+		Assert.Equal("DetritusWater3Animation", third.anim.detritusWater.playing);
+		Assert.True(third.anim.detritusWater.enabled && third.gearsTween[0].enabled);
 		Assert.Equal(Vector3.zero, stones[1].transform.localPosition);
-		Assert.True(stones[1].rigidbody2D.isKinematic && third3.anim.detritusMixing.enabled);
+		Assert.True(stones[1].rigidbody2D.isKinematic && third.anim.detritusMixing.enabled);
 
 		Assert.Equal("MixingMachineLightEndAnimation", fourth.anim.light.playing);
 		Assert.Equal("DetritusFlow_3Animation", fourth.anim.detritusFlow.playing);
